@@ -34,7 +34,7 @@ public static class Level {
         }
         Transform aircraft = GameObject.Find("Aircraft").transform;
         var screen = new StringBuilder($"{Show("Fuel")}, {Show("Ammunition")}, {Show("Armour")}\n");
-        screen.AppendLine($"aircraft at {aircraft.position.x:F0}, {aircraft.position.y:F0}, {aircraft.position.z:F0} heading {aircraft.eulerAngles.y:F0}");
+        screen.AppendLine($"aircraft at {aircraft.position.x:F0}, {aircraft.position.y:F0}, {aircraft.position.z:F0} heading {aircraft.eulerAngles.y:F0} pitch {(aircraft.eulerAngles.x + 180) % 360 - 180:F0}");
         GameObject panel = GameObject.Find("Panel");
         if (panel) {
             foreach (Text t in panel.GetComponentsInChildren<Text>()) {
@@ -195,7 +195,7 @@ public static class Level {
             (Make("NW", Vector3.zero, walls).transform, Make("SW", Vector3.zero, walls).transform,
              Make("SE", Vector3.zero, walls).transform, Make("NE", Vector3.zero, walls).transform);
 
-        Person("Insurgent", 0, 5, 1, 3, 0, 5, 8, 5);
+        Person("Insurgent", 2, 5, 1, 3, 2, 5, 9, 5);
         Person("Unarmed", -4, 8, 0, 2);
         Person("Patrol", -30, 40, 0.25f, 3, -30, 40, -30, 60);
         Damagable civilian = Entity(Make("Civilian", new Vector3(-5, 1, 0), null, Layers.BadEntity), new Vector3(1, 2, 1), 10, 1);

@@ -25,10 +25,8 @@ public class RotorAnimation : MonoBehaviour {
             tailRotor.Rotate(Vector3.up * rotation * Time.deltaTime * 3.0f);
         } else if (wasAlive) {
             wasAlive = false;
-            // A Rigidbody angularVelocity is in radians per second, so this passes the degrees
-            // value as radians.
-            rotor.GetComponent<Rigidbody>().angularVelocity = Vector3.up * rotation;
-            tailRotor.GetComponent<Rigidbody>().angularVelocity = Vector3.up * rotation;
+            rotor.GetComponent<Rigidbody>().angularVelocity = Vector3.up * rotation * Mathf.Deg2Rad;
+            tailRotor.GetComponent<Rigidbody>().angularVelocity = Vector3.up * rotation * Mathf.Deg2Rad;
         }
     }
 }
