@@ -69,4 +69,107 @@ public class GameTests {
             Assert.Equal(new Vector3(300, 25, 5), wall.localScale);
         }
     }
+
+    [Fact]
+    public void WatchingIdentifiesInsurgents() {
+        Damagable armed = Find<Damagable>("Insurgent"), unarmed = Find<Damagable>("Unarmed");
+        Level.Run("1");
+        Assert.Equal(50, armed.lenience, 1);
+        Assert.Equal(95, unarmed.lenience, 1);
+        Assert.Equal(Color.yellow, armed.gameObject.GetComponentInChildren<Image>().color);
+        Level.Run("2");
+        Assert.True(armed.authorized && unarmed.authorized);
+        Assert.False(Find<Damagable>("Patrol").authorized);
+        Assert.Equal(Color.red, armed.gameObject.GetComponentInChildren<Image>().color);
+        Assert.Equal(Color.green, GameObject.Find("Aircraft").GetComponentInChildren<Image>().color);
+        Assert.Equal(45, armed.gameObject.GetComponentInChildren<RotateIndicator>().transform.eulerAngles.y, 3);
+        Level.Run("1 Fire3=1");
+        Assert.Equal("4", Find<Text>("Found").text);
+        Level.Run("2 Horizontal=1");
+        Assert.Equal(GameObject.Find("CameraTarget").transform.position, GameObject.Find("GunningTarget").transform.position);
+    }
+
+    [Fact]
+    public void CannonFiresAndCountsRounds() {
+        CannonControl cannon = Find<CannonControl>("Aircraft");
+        Text rounds = Find<Text>("Ammunition");
+        Level.Run("0.1 Fire1=1");
+        Assert.Equal("1199", rounds.text);
+        Assert.InRange(Find<AudioSource>("Discharge").pitch, 0.95f, 1.05f);
+        Assert.NotNull(GameObject.Find("Shell"));
+        Level.Run("0.2");
+        Assert.Null(GameObject.Find("Discharge"));
+
+        foreach (var (left, shown, colour) in new[] { (801, "800", Color.yellow), (200, "199", Color.red), (0, "199", Color.red) }) {
+            cannon.ammunitionAmount = left;
+            Level.Run("0.1 Fire1=1");
+            Assert.Equal((shown, colour), (rounds.text, rounds.color));
+        }
+        Assert.Equal(0, cannon.ammunitionAmount);
+        Assert.NotNull(GameObject.Find("Click"));
+    }
+
+    [Fact]
+    public void ShellsHurtOnlyTheOtherSide() {
+        Damagable aircraft = Find<Damagable>("Aircraft"), house = Find<Damagable>("House");
+        GameObject shell = Find<CannonControl>("Aircraft").projectileType;
+        GameObject bullet = Find<Attacker>("Insurgent").weaponType.GetComponent<Weapon>().projectileType;
+        GameObject Shoot(GameObject type, Damagable target) {
+            var shot = (GameObject) Object.Instantiate(type, target.transform.position + new Vector3(0, 0, -8), Quaternion.identity);
+            shot.GetComponent<Rigidbody>().velocity = new Vector3(0, 0, 100);
+            Level.Run("0.2");
+            return shot;
+        }
+        Assert.False(Shoot(shell, house));
+        Assert.Equal(40, house.armor);
+        Assert.Equal(house.transform.position + house.effectOffset, GameObject.Find("Damage").transform.position);
+        Assert.NotNull(GameObject.Find("Impact"));
+        Shoot(bullet, house);
+        Assert.Equal(40, house.armor);
+        Shoot(bullet, aircraft);
+        Assert.Equal("490", Find<Text>("Armour").text);
+        Shoot(shell, aircraft);
+        Assert.Equal(490, aircraft.armor);
+
+        Text armour = Find<Text>("Armour");
+        foreach (var (damage, colour) in new[] { (240, Color.yellow), (100, Color.red), (150, Color.red) }) {
+            aircraft.Damage(damage, Vector3.zero);
+            Assert.Equal(colour, armour.color);
+        }
+        Assert.False(aircraft.alive);
+    }
+
+    [Fact]
+    public void FiringKillsTheIdentifiedInsurgent() {
+        Level.Run("3");
+        Level.Run("3 Fire1=1");
+        Assert.Null(GameObject.Find("Insurgent"));
+        Level.Run("1 Fire3=1");
+        Assert.Equal("1", Find<Text>("Killed").text);
+    }
+
+    [Fact]
+    public void DeathsAreScoredByAuthorization() {
+        GameState state = Find<GameState>("GameState");
+        Damagable unarmed = Find<Damagable>("Unarmed"), house = Find<Damagable>("House"), vehicle = Find<Damagable>("Vehicle");
+        Level.Run("3");
+        unarmed.Damage(10, Vector3.zero);
+        Assert.Equal(1, state.collateralKills);
+        house.Damage(50, Vector3.zero);
+        house.Damage(50, Vector3.zero);
+        Assert.Equal(5, state.collateralKills);
+        Find<Damagable>("Patrol").Damage(10, Vector3.zero);
+        Assert.Equal(1, state.unauthorizedKills);
+        vehicle.Damage(30, vehicle.transform.position);
+        Assert.Equal(3, state.unauthorizedKills);
+        Assert.Equal(0, state.killedInsurgents);
+
+        Level.Run("0.1");
+        Assert.False(unarmed);
+        Assert.True(house && GameObject.Find("Rubble"));
+        Rigidbody wreck = vehicle.GetComponent<Rigidbody>();
+        Assert.False(vehicle.GetComponent<NavMeshAgent>().enabled || wreck.isKinematic);
+        Assert.NotEqual(Vector3.zero, wreck.angularVelocity);
+        Assert.NotNull(GameObject.Find("Fire"));
+    }
 }
