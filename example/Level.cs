@@ -34,7 +34,9 @@ public static class Level {
         }
         Transform aircraft = GameObject.Find("Aircraft").transform;
         var screen = new StringBuilder($"{Show("Fuel")}, {Show("Ammunition")}, {Show("Armour")}\n");
-        screen.AppendLine($"aircraft at {aircraft.position.x:F0}, {aircraft.position.y:F0}, {aircraft.position.z:F0} heading {aircraft.eulerAngles.y:F0} pitch {(aircraft.eulerAngles.x + 180) % 360 - 180:F0}");
+        screen.AppendLine($"aircraft at ({aircraft.position.x:F0}, {aircraft.position.y:F0}, {aircraft.position.z:F0}) heading {aircraft.eulerAngles.y:F0} pitch {(aircraft.eulerAngles.x + 180) % 360 - 180:F0}");
+        screen.AppendLine("walkers at " + string.Join(", ", new[] { "Insurgent", "Unarmed", "Patrol", "Vehicle" }
+            .Select(GameObject.Find).Where(o => o).Select(o => $"{o.name} ({o.transform.position.x:F0}, {o.transform.position.z:F0})")));
         GameObject panel = GameObject.Find("Panel");
         if (panel) {
             foreach (Text t in panel.GetComponentsInChildren<Text>()) {

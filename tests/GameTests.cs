@@ -172,4 +172,40 @@ public class GameTests {
         Assert.NotEqual(Vector3.zero, wreck.angularVelocity);
         Assert.NotNull(GameObject.Find("Fire"));
     }
+
+    [Fact]
+    public void ArmedInsurgentsFireOnTheAircraft() {
+        Level.Run("0.02");
+        Attacker attacker = Find<Attacker>("Insurgent");
+        Weapon weapon = attacker.GetComponentsInChildren<Weapon>()[0];
+        Assert.Equal(attacker.hand, weapon.transform.parent);
+        Assert.False(Find<Attacker>("Unarmed").haveWeapon);
+        Level.Run("2 Vertical=1");
+        Assert.True(Find<Damagable>("Insurgent").authorized);
+        Assert.NotEqual("500", Find<Text>("Armour").text);
+        Assert.Equal((0, 0), (attacker.transform.eulerAngles.x, attacker.transform.eulerAngles.z));
+        Assert.InRange(attacker.arm.eulerAngles.x, 270, 359);
+        Level.Run("5");
+        string armour = Find<Text>("Armour").text;
+        Level.Run("1");
+        Assert.Equal((0, armour), (weapon.ammunitionAmount, Find<Text>("Armour").text));
+
+        attacker.GetComponent<Damagable>().Damage(10, Vector3.zero);
+        Level.Run("0.02");
+        Assert.Null(weapon.transform.parent);
+        Assert.False(weapon.trigger);
+    }
+
+    [Fact]
+    public void WalkersFollowTheirRoutes() {
+        Transform walker = GameObject.Find("Insurgent").transform, idle = GameObject.Find("Unarmed").transform;
+        Walker route = walker.GetComponent<Walker>();
+        Level.Run("3");
+        Assert.Equal(1, route.currentDestination);
+        Assert.True(walker.position.x > 2);
+        Level.Run("3.5");
+        Assert.Equal(0, route.currentDestination);
+        Assert.Equal(new Vector3(-4, 1, 8), idle.position);
+        Assert.False(idle.GetComponent<NavMeshAgent>().enabled);
+    }
 }
