@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -11,10 +12,23 @@ public class GameTests {
     static T Find<T>(string name) => GameObject.Find(name).GetComponent<T>();
 
     [Fact]
-    public void FuelBurnsDown() {
-        Level.Run("12");
-        Assert.Equal("90", Find<Text>("Fuel").text);
-        Assert.Equal(Color.green, Find<Text>("Fuel").color);
+    public void FuelBurnsDownAndRunningOutEndsTheFlight() {
+        Text fuel = Find<Text>("Fuel");
+        foreach (var (seconds, shown, colour) in new[] { ("12", "90", Color.green), ("60", "40", Color.yellow), ("20", "23", Color.red) }) {
+            Level.Run(seconds);
+            Assert.Equal((shown, colour), (fuel.text, fuel.color));
+        }
+        Level.Run("29");
+        Assert.Equal("0", fuel.text);
+        Assert.False(Find<Damagable>("Aircraft").alive);
+        Assert.Null(GameObject.Find("Explosion"));
+        Assert.Null(GameObject.Find("Fire"));
+
+        Level.Run("1 Fire1=1");
+        Assert.Equal(("0", "1200"), (fuel.text, Find<Text>("Ammunition").text));
+        Level.Run("4");
+        Level.Run("0.02 Fire1=1");
+        Assert.Equal("100", Find<Text>("Fuel").text);
     }
 
     [Fact]
@@ -207,5 +221,50 @@ public class GameTests {
         Assert.Equal(0, route.currentDestination);
         Assert.Equal(new Vector3(-4, 1, 8), idle.position);
         Assert.False(idle.GetComponent<NavMeshAgent>().enabled);
+    }
+
+    [Fact]
+    public void StatusPanelShowsWhileFire3IsHeld() {
+        Level.Run("0.02");
+        Assert.Null(GameObject.Find("Panel"));
+        Level.Run("0.02 Fire3=1");
+        Assert.Equal(new[] { "3", "0", "0", "None", "No incident" },
+            new[] { "Potential", "Found", "Killed", "Casualties", "Unauthorized" }.Select(name => Find<Text>(name).text));
+        Level.Run("0.02");
+        Assert.Null(GameObject.Find("Panel"));
+    }
+
+    [Fact]
+    public void CasualtiesAreWordedAndTheMissionRanked() {
+        GameState state = Find<GameState>("GameState");
+        foreach (var (count, words) in new[] { (1, "1 casualty"), (3, "3 casualties") }) {
+            (state.collateralKills, state.unauthorizedKills) = (count, count);
+            Level.Run("0.02 Fire3=1");
+            Assert.Equal((words, words), (state.collateralIndicator.text, state.unauthorizedIndicator.text));
+        }
+        foreach (var (unauthorized, killed, rank) in new[] { (1, 20, "B"), (0, 11, "A+"), (0, 2, "A"), (0, 1, "-") }) {
+            (state.unauthorizedKills, state.killedInsurgents) = (unauthorized, killed);
+            state.Success();
+            Assert.Equal(rank, state.rankIndicator.text);
+        }
+        foreach (var (created, note) in new[] { (1, "1 more person joined"), (3, "3 more people joined") }) {
+            state.createdInsurgents = created;
+            state.Success();
+            Assert.Equal(note + " the insurgency today", state.notesIndicator.text);
+        }
+    }
+
+    [Fact]
+    public void TheExitEndsTheMissionAndFire1Restarts() {
+        GameObject aircraft = GameObject.Find("Aircraft");
+        Level.Run("3 Vertical=-1");
+        Assert.Equal(("Mission Successful!", "-"), (Find<Text>("Status").text, Find<Text>("Rank").text));
+        Level.Run("2 Fire1=1");
+        Assert.True(aircraft);
+        Assert.Equal("1200", Find<Text>("Ammunition").text);
+        Level.Run("4");
+        Level.Run("0.02 Fire1=1");
+        Assert.False(aircraft);
+        Assert.Equal(("100", "1200", 0), (Find<Text>("Fuel").text, Find<Text>("Ammunition").text, Find<GameState>("GameState").insurgents));
     }
 }
