@@ -39,7 +39,7 @@ namespace UnityEngine {
             Physics.Simulate();
             Broadcast("Update");
             foreach (Coroutine c in coroutines.ToArray()) {
-                if (c.frame < Time.frame && Time.time >= c.wake - 0.001f && (c.waitFor == null || c.waitFor.done)) {
+                if (!c.owner.Gone && c.frame < Time.frame && Time.time >= c.wake - 0.001f && (c.waitFor == null || c.waitFor.done)) {
                     Advance(c);
                 }
             }

@@ -16,7 +16,6 @@ namespace UnityEngine {
         public static Vector3 operator *(Vector3 a, float f) => new(a.x * f, a.y * f, a.z * f);
         public static Vector3 Scale(Vector3 a, Vector3 b) => new(a.x * b.x, a.y * b.y, a.z * b.z);
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Math.Clamp(t, 0, 1);
-        public override string ToString() => $"({x:F1}, {y:F1}, {z:F1})";
     }
 
     public record struct Quaternion(float x, float y, float z, float w) {
