@@ -65,9 +65,9 @@ public class Damagable : MonoBehaviour {
     }
 
     void FixedUpdate() {
-        // Authorization happens once: it is counted as found, turns the indicator red and spreads
-        // to neighbours on the same layer.
-        if (!authorized && lenience <= 0.0f) {
+        // Authorization happens once and only while alive: it is counted as found, turns the
+        // indicator red and spreads to neighbours on the same layer.
+        if (alive && !authorized && lenience <= 0.0f) {
             authorized = true;
             gameState.AddInsurgent(gameObject);
             
@@ -170,7 +170,7 @@ public class Damagable : MonoBehaviour {
 
     /// <summary>
     /// Within 20 units, every unauthorized entity on the same layer is set to authorize on its next
-    /// step, so the spread carries on through them.
+    /// step if it is alive, so the spread carries on through them.
     /// </summary>
     void MakeFriendsComplicit() {
         Collider[] colliders = Physics.OverlapSphere(transform.position, 20.0f, 1 << gameObject.layer);

@@ -86,19 +86,20 @@ public class GameTests {
 
     [Fact]
     public void WatchingIdentifiesInsurgents() {
-        Damagable armed = Find<Damagable>("Insurgent"), unarmed = Find<Damagable>("Unarmed");
+        Damagable armed = Find<Damagable>("Insurgent"), unarmed = Find<Damagable>("Unarmed"), house = Find<Damagable>("House");
+        house.Damage(50, Vector3.zero);
         Level.Run("1");
         Assert.Equal(50, armed.lenience, 1);
         Assert.Equal(95, unarmed.lenience, 1);
         Assert.Equal(Color.yellow, armed.gameObject.GetComponentInChildren<Image>().color);
         Level.Run("2");
         Assert.True(armed.authorized && unarmed.authorized);
-        Assert.False(Find<Damagable>("Patrol").authorized);
+        Assert.False(Find<Damagable>("Patrol").authorized || house.authorized);
         Assert.Equal(Color.red, armed.gameObject.GetComponentInChildren<Image>().color);
         Assert.Equal(Color.green, GameObject.Find("Aircraft").GetComponentInChildren<Image>().color);
         Assert.Equal(45, armed.gameObject.GetComponentInChildren<RotateIndicator>().transform.eulerAngles.y, 3);
         Level.Run("1 Fire3=1");
-        Assert.Equal("4", Find<Text>("Found").text);
+        Assert.Equal("3", Find<Text>("Found").text);
         Level.Run("2 Horizontal=1");
         Assert.Equal(GameObject.Find("CameraTarget").transform.position, GameObject.Find("GunningTarget").transform.position);
     }
