@@ -46,7 +46,7 @@ public class Damagable : MonoBehaviour {
         }
 
         if (fofIndicatorType) {
-            fofIndicator = Instantiate(fofIndicatorType) as GameObject;
+            fofIndicator = Instantiate(fofIndicatorType);
             fofIndicator.transform.SetParent(transform, false);
             // Raising the indicator by effectOffset puts it at the same point where the damage
             // effects spawn.
