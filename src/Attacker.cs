@@ -85,16 +85,16 @@ public class Attacker : MonoBehaviour {
     void FindGunningTarget() {
         Collider[] colliders = Physics.OverlapSphere(transform.position, attackRadius, layerMask);
         float targetPriority = 0.0f;
-        Collider closest = null;
+        Collider best = null;
         for (int i = 0; i < colliders.Length; i++) {
             Damagable entity = colliders[i].gameObject.GetComponentInParent<Damagable>();
             if (entity && entity.alive && entity.targetPriority > targetPriority) {
-                closest = colliders[i];
+                best = colliders[i];
                 targetPriority = entity.targetPriority;
             }
         }
-        if (closest) {
-            target = closest.transform;
+        if (best) {
+            target = best.transform;
         } else {
             target = null;
         }

@@ -48,7 +48,7 @@ public class CameraControl : MonoBehaviour {
     void FindGunningTarget() {
         Collider[] colliders = Physics.OverlapSphere(cameraTarget.position, gunningRadius, layerMask);
         float targetPriority = 0.0f;
-        Collider closest = null;
+        Collider best = null;
         for (int i = 0; i < colliders.Length; i++) {
             Damagable entity = colliders[i].gameObject.GetComponent<Damagable>();
             if (entity && entity.alive) {
@@ -62,13 +62,13 @@ public class CameraControl : MonoBehaviour {
                 }
 
                 if (entity.targetPriority > targetPriority) {
-                    closest = colliders[i];
+                    best = colliders[i];
                     targetPriority = entity.targetPriority;
                 }
             }
         }
-        if (closest) {
-            gunningTarget.position = closest.transform.position;
+        if (best) {
+            gunningTarget.position = best.transform.position;
         } else {
             gunningTarget.position = cameraTarget.position;
         }
