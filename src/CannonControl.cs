@@ -70,8 +70,8 @@ public class CannonControl : MonoBehaviour {
             }
             GameObject effect = Instantiate(dischargeEffectType, muzzle.position, muzzle.rotation) as GameObject;
             effect.GetComponent<AudioSource>().pitch = Random.Range(0.95f, 1.05f);
-            GameObject pr = Instantiate(projectileType, muzzle.position, muzzle.rotation) as GameObject;
-            pr.GetComponent<Rigidbody>().AddForce(cannon.forward * projectileForce);
+            GameObject projectile = Instantiate(projectileType, muzzle.position, muzzle.rotation) as GameObject;
+            projectile.GetComponent<Rigidbody>().AddForce(cannon.forward * projectileForce);
         } else {
             GameObject effect = Instantiate(clickEffectType, muzzle.position, muzzle.rotation) as GameObject;
             effect.GetComponent<AudioSource>().pitch = Random.Range(0.95f, 1.05f);

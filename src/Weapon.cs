@@ -33,8 +33,8 @@ public class Weapon : MonoBehaviour {
             ammunitionAmount -= 1;
             GameObject effect = Instantiate(dischargeEffectType, muzzle.position, muzzle.rotation) as GameObject;
             effect.GetComponent<AudioSource>().pitch = Random.Range(0.95f, 1.05f);
-            GameObject pr = Instantiate(projectileType, muzzle.position, muzzle.rotation) as GameObject;
-            pr.GetComponent<Rigidbody>().AddForce(muzzle.forward * projectileForce);
+            GameObject projectile = Instantiate(projectileType, muzzle.position, muzzle.rotation) as GameObject;
+            projectile.GetComponent<Rigidbody>().AddForce(muzzle.forward * projectileForce);
         } else {
             GameObject effect = Instantiate(clickEffectType, muzzle.position, muzzle.rotation) as GameObject;
             effect.GetComponent<AudioSource>().pitch = Random.Range(0.95f, 1.05f);
